@@ -87,7 +87,8 @@ namespace CaldaRex
         /// </summary>
         public static int IsoWeek(DateTime date)
         {
-            return System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date, System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+            int year;
+            return IsoWeek(date, out year);
         }
 
         /// <summary>
@@ -134,7 +135,8 @@ namespace CaldaRex
         /// </summary>
         public static int WeeksInYear(int year)
         {
-            return System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(new DateTime(year, 12, 31), System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+            // 28. prosinec leží vždy v posledním týdnu roku
+            return IsoWeek(new DateTime(year, 12, 28), out year);
         }
 
         public static float GetPerc(float val, float val100, int precision)

@@ -344,9 +344,8 @@ namespace CaldaRex
                 {
                     try
                     {
-                        // Downloads to a relative path, which resolves against the current
-                        // directory, while the check below reads from the startup folder.
-                        client.DownloadFile(urlInfoXml, strNameXml);
+                        // Downloads into the startup folder, where the check below reads it.
+                        client.DownloadFile(urlInfoXml, Application.StartupPath + "\\" + strNameXml);
                     }
                     catch (Exception exc)
                     {

@@ -172,7 +172,7 @@ namespace CaltaTro
             infoOffsetTop += infoVStep;
             e.Graphics.DrawString(string.Format("{0} = {1}", LocString("tLicenseType"), mData.Type), new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular),
                                         Brushes.Red, new PointF(infoLeft + infoOffsetLeft, infoTop +infoOffsetTop));
-            if (mData.Type == cLicensingRhino.enmLicenseType.Trial)
+            if (mData.Type == cLicensingRhino.enmLicenseType.TRIAL)
                 {
                 infoOffsetTop += infoVStep;
                 e.Graphics.DrawString(string.Format("{0} = {1}", LocString("tExpirationDate"), mData.TrialExpiration), new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular),
@@ -187,7 +187,7 @@ namespace CaltaTro
             gboxRequestLicense.Text = LocString("tRequestLicense");
             lblEmail.Text = LocString("tEmail");
             btnSendRequest.Text = LocString("tRequestSend");
-            gboxRequestLicense.Visible = (mData.Type == CaldaRex.cLicensingRhino.enmLicenseType.Trial);
+            gboxRequestLicense.Visible = (mData.Type == CaldaRex.cLicensingRhino.enmLicenseType.TRIAL);
             }
 
         /// <summary>
