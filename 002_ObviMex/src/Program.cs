@@ -43,7 +43,7 @@ namespace ObviMex {
             }
             catch (Exception e)
             {
-                Log.Write(Log.enmMessageType.ERROR, String.Format("{0}\r\n{1}", e.StackTrace, e.Message));
+                Log.Write(Log.enmMessageType.Error, String.Format("{0}\r\n{1}", e.StackTrace, e.Message));
                 MessageBox.Show(e.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             finally
@@ -54,7 +54,7 @@ namespace ObviMex {
         }
 
         public static void Dispose() {
-            Log.Write(Log.enmMessageType.INFO, String.Format("bye, bye"));
+            Log.Write(Log.enmMessageType.Info, String.Format("bye, bye"));
         }
 
         public static void Init() {
@@ -63,7 +63,7 @@ namespace ObviMex {
 
             FileInfo fi = new FileInfo(Assembly.GetExecutingAssembly().Location);
             Log.ServiceName = fi.Name;
-            Log.Write(Log.enmMessageType.INFO, String.Format("-- {0} v.{1} --", Program.LocString("tAppStart"), Common.Verze()));
+            Log.Write(Log.enmMessageType.Info, String.Format("-- {0} v.{1} --", Program.LocString("tAppStart"), Common.Verze()));
 
             if (ObviMex.Properties.Settings.Default.CheckingWwwVersion) {
                 if (cWwwVersion.ExistNewVersion("updates.example", "http://updates.example/DL/ObviMex/info.xml", "ObviMex"))
@@ -174,7 +174,7 @@ namespace ObviMex {
                     // code to check.
                     mTrialExpired = true;
                 }
-                else Log.Write(Log.enmMessageType.INFO, String.Format("{0}:{1}", Program.LocString("tTrialExpires"), mLicenseTrialExpiration));
+                else Log.Write(Log.enmMessageType.Info, String.Format("{0}:{1}", Program.LocString("tTrialExpires"), mLicenseTrialExpiration));
                 // LastRun is saved only after the rollback check, so the next start is compared
                 // against this run's time.
                 ObviMex.Properties.Settings.Default.LastRun = DateTime.UtcNow;
@@ -191,9 +191,9 @@ namespace ObviMex {
                 if (mLicenseAttributes["hdd"] != hddSn) {
                     throw new Exception(String.Format("{0}", Program.LocString("tIncorrectLicense")));
                 }
-                Log.Write(Log.enmMessageType.INFO, String.Format("{0} {1}", Program.LocString("tStandardLicenseUser"), lv.Name));
+                Log.Write(Log.enmMessageType.Info, String.Format("{0} {1}", Program.LocString("tStandardLicenseUser"), lv.Name));
             }
-            Log.Write(Log.enmMessageType.INFO, String.Format("{0}:{1}", Program.LocString("tLicenseFeatureMorePrinters"), mLicenseAttributes["printers"]));
+            Log.Write(Log.enmMessageType.Info, String.Format("{0}:{1}", Program.LocString("tLicenseFeatureMorePrinters"), mLicenseAttributes["printers"]));
 
             mSetting =  (cSetting)Serializer.LoadSetting(SETTING_FILE);
         }

@@ -95,7 +95,7 @@ namespace ObviMex
           while (printer.Files.Count > 0)
           {
             cFile file = printer.Files.Dequeue();
-            Log.Write(Log.enmMessageType.Debug, String.Format("{0} {1} {2} start", printer.PrinterThread.Thread.ManagedThreadId, printer.PrinterName, file.Name));
+            Log.Write(Log.enmMessageType.Trace, String.Format("{0} {1} {2} start", printer.PrinterThread.Thread.ManagedThreadId, printer.PrinterName, file.Name));
             // The paper size is set on the queue's user ticket before printing, so the shell print
             // command picks it up.
             this.SetPrinter(printer.PrinterName, file.Format);
@@ -108,12 +108,12 @@ namespace ObviMex
             prc.StartInfo.Arguments = "\"" + printer.PrinterName + "\"";
             prc.Start();
 
+            // Reset comes before the watcher starts, so a watcher that ends first still leaves
+            // its signal for WaitOne.
+            printer.PrinterThread.Event.Reset();
             Thread waitingForPrintThread = new Thread(this.PrubehTisku);
             waitingForPrintThread.IsBackground = true;
             waitingForPrintThread.Start(new object[] { file, printer, printer.PrinterThread.Thread.ManagedThreadId, waitingForPrintThread.ManagedThreadId });
-            // Reset comes after the watcher starts; if the watcher sets the event first, the reset
-            // clears it and WaitOne never returns.
-            printer.PrinterThread.Event.Reset();
             printer.PrinterThread.Event.WaitOne();
 
             try
@@ -124,7 +124,7 @@ namespace ObviMex
             }
             catch (Exception) { }
 
-            Log.Write(Log.enmMessageType.Debug, String.Format("{0} {1} {2} end", printer.PrinterThread.Thread.ManagedThreadId, printer.PrinterName, file.Name));
+            Log.Write(Log.enmMessageType.Trace, String.Format("{0} {1} {2} end", printer.PrinterThread.Thread.ManagedThreadId, printer.PrinterName, file.Name));
           }
           Thread.Sleep(100);
         }
@@ -187,7 +187,7 @@ namespace ObviMex
                 file.PrintStatus = job.JobStatus;
                 frmPrintingTask.FireUpdateTable();
 
-                Log.Write(Log.enmMessageType.Debug, String.Format("{0}/{1} {2}", workingThreadId, responseThreadId, job.JobStatus));
+                Log.Write(Log.enmMessageType.Trace, String.Format("{0}/{1} {2}", workingThreadId, responseThreadId, job.JobStatus));
                 // Polls without a pause until a final state, so it keeps a core busy while the job
                 // prints.
                 while (true)
@@ -198,7 +198,7 @@ namespace ObviMex
                     file.PrintStatus = job.JobStatus;
                     frmPrintingTask.FireUpdateTable();
 
-                    Log.Write(Log.enmMessageType.Debug, String.Format("{0}/{1} {2}", workingThreadId, responseThreadId, job.JobStatus));
+                    Log.Write(Log.enmMessageType.Trace, String.Format("{0}/{1} {2}", workingThreadId, responseThreadId, job.JobStatus));
                     lastStatus = job.JobStatus;
                   }
                   // Error, blocked and intervention states also end the watch and mark the file
@@ -294,17 +294,17 @@ namespace ObviMex
             queue.UserPrintTicket = result.ValidatedPrintTicket;
             queue.Commit();
 
-            Log.Write(Log.enmMessageType.Debug, String.Format("{0} {1} {2} {3}", Program.LocString("tFormat"), Format, Program.LocString("tSetTo"), queue.FullName), Log.enmLevel.MinVerbose);
+            Log.Write(Log.enmMessageType.Trace, String.Format("{0} {1} {2} {3}", Program.LocString("tFormat"), Format, Program.LocString("tSetTo"), queue.FullName), Log.enmLevel.Development);
             return true;
           }
           else
           {
-            Log.Write(Log.enmMessageType.Error, String.Format("{0} {1} {2} {3}", Program.LocString("tFormat"), Format, Program.LocString("tCannotSetTo"), queue.FullName), Log.enmLevel.MinVerbose);
+            Log.Write(Log.enmMessageType.Error, String.Format("{0} {1} {2} {3}", Program.LocString("tFormat"), Format, Program.LocString("tCannotSetTo"), queue.FullName), Log.enmLevel.Development);
           }
         }
         else
         {
-          Log.Write(Log.enmMessageType.Error, String.Format("{0} {1} {2} {3}", Program.LocString("tFormatChange"), Format, Program.LocString("tForQueue"), printer), Log.enmLevel.MinVerbose);
+          Log.Write(Log.enmMessageType.Error, String.Format("{0} {1} {2} {3}", Program.LocString("tFormatChange"), Format, Program.LocString("tForQueue"), printer), Log.enmLevel.Development);
         }
         return false;
       }

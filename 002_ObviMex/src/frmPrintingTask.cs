@@ -330,6 +330,9 @@ namespace ObviMex
                 if (Program.mSetting.Printers == null)
                     return;
 
+                // Každé skenování začíná s prázdnými seznamy souborů tiskáren.
+                foreach (cPrinter printer in Program.mSetting.Printers)
+                    printer.AvalaibleFiles = new List<cFile>();
                 List<string> suffixes = this.GetAllFileType();
                 List<string> files = this.GetFiles(suffixes);
                 this.AssignFileFormat2Printer(files);
@@ -337,7 +340,7 @@ namespace ObviMex
             } catch (Exception ex) {
                 // The exception is logged and swallowed, so a failure at any step leaves the list
                 // unfilled.
-                Log.Write(Log.enmMessageType.Fatal, string.Format("{0}\r\n{1}", ex.StackTrace, ex.Message));
+                Log.Write(Log.enmMessageType.Error, string.Format("{0}\r\n{1}", ex.StackTrace, ex.Message));
             }
         }
 
