@@ -146,11 +146,13 @@ namespace ObviMex
             this.tabControl1.Controls.Add(this.tabAbout);
             this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tabControl1.Name = "tabControl1";
+            this.tabControl1.Size = new System.Drawing.Size(700, 440);
             // 
             // tabPrintingJobs
             // 
             this.tabPrintingJobs.Controls.Add(this.pnlButtons);
             this.tabPrintingJobs.Name = "tabPrintingJobs";
+            this.tabPrintingJobs.Size = new System.Drawing.Size(692, 414);
             // 
             // pnlButtons
             // 
@@ -184,6 +186,7 @@ namespace ObviMex
             this.tabSettings.Controls.Add(this.btnRemove);
             this.tabSettings.Controls.Add(this.btnSave);
             this.tabSettings.Name = "tabSettings";
+            this.tabSettings.Size = new System.Drawing.Size(692, 414);
             // 
             // lblWorkingDirectory
             // 
@@ -211,7 +214,7 @@ namespace ObviMex
             this.gboxPrinters.Controls.Add(this.pnlPrinters);
             this.gboxPrinters.Location = new System.Drawing.Point(6, 55);
             this.gboxPrinters.Name = "gboxPrinters";
-            this.gboxPrinters.Size = new System.Drawing.Size(680, 320);
+            this.gboxPrinters.Size = new System.Drawing.Size(680, 324);
             // 
             // pnlPrinters
             // 
@@ -224,7 +227,7 @@ namespace ObviMex
             // btnAdd
             // 
             this.btnAdd.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.btnAdd.Location = new System.Drawing.Point(6, 381);
+            this.btnAdd.Location = new System.Drawing.Point(6, 385);
             this.btnAdd.Name = "btnAdd";
             this.btnAdd.Size = new System.Drawing.Size(100, 23);
             this.btnAdd.Click += new System.EventHandler(this.btnAdd_Click);
@@ -232,7 +235,7 @@ namespace ObviMex
             // btnRemove
             // 
             this.btnRemove.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.btnRemove.Location = new System.Drawing.Point(112, 381);
+            this.btnRemove.Location = new System.Drawing.Point(112, 385);
             this.btnRemove.Name = "btnRemove";
             this.btnRemove.Size = new System.Drawing.Size(100, 23);
             this.btnRemove.Click += new System.EventHandler(this.btnRemove_Click);
@@ -240,7 +243,7 @@ namespace ObviMex
             // btnSave
             // 
             this.btnSave.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnSave.Location = new System.Drawing.Point(586, 381);
+            this.btnSave.Location = new System.Drawing.Point(586, 385);
             this.btnSave.Name = "btnSave";
             this.btnSave.Size = new System.Drawing.Size(100, 23);
             this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
@@ -248,6 +251,7 @@ namespace ObviMex
             // tabAbout
             // 
             this.tabAbout.Name = "tabAbout";
+            this.tabAbout.Size = new System.Drawing.Size(692, 414);
             // 
             // Form1
             // 

@@ -202,6 +202,8 @@ namespace ObviMex
             myListView.Groups.AddRange(groupsArr);
 
             string text;
+            // Layout waits until every item has its group (Mono's ListView fails on a half-moved item).
+            myListView.BeginUpdate();
             foreach (ListViewItem item in this.myListView.Items)
             {
                 text = item.SubItems[column].Text;
@@ -209,6 +211,7 @@ namespace ObviMex
                 // cell text is not a key ends up with no group.
                 item.Group = ((ListViewGroup)groups[text]);
             }
+            myListView.EndUpdate();
         }
 
         // Create the lookup table used when a column header is clicked.
