@@ -77,11 +77,11 @@ namespace CaldaRex
                 {
                     DataOut = new byte[256];
                     int iN = 0;
-                    // Each Receive writes from index 0 of the same 256 byte buffer, while iN adds
-                    // up the counts across iterations.
+                    // Each Receive writes behind the bytes already received, while iN adds up the
+                    // counts across iterations.
                     do
                     {
-                        iN += m_Socket.Receive(DataOut);
+                        iN += m_Socket.Receive(DataOut, iN, DataOut.Length - iN, SocketFlags.None);
                         // Gives the device time to deliver the rest of the reply before Available
                         // is checked.
                         Thread.Sleep(20);
