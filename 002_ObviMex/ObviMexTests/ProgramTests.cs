@@ -126,7 +126,7 @@ namespace ObviMexTests
 
                 Program.mLicenseType = cLicensingRhino.enmLicenseType.DemoLicense;
                 form.mPrintingTask.GetFiles();
-                Assert.Equal(3, Rows(form).Count(r => r.StartsWith("A") && r.Contains("|Plotter|") || r.StartsWith("XY")));
+                Assert.Equal(3, Rows(form).Count(r => r.Contains("|Plotter|")));
                 Assert.Equal(new[] { "A4|Office|letter.doc" }, Rows(form).Where(r => r.EndsWith(".doc")));
             }
         }
