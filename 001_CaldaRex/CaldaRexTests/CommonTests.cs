@@ -50,13 +50,22 @@ namespace CaldaRexTests
         [Fact]
         public void RegistrySubkeyPresentAndMissing()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\CaldaRexTests"))
+            // a subkey of this run's own, removed again: the user's registry stays as it was
+            string name = "CaldaRexTests_" + Guid.NewGuid().ToString("N");
+            try
             {
-                key.SetValue("InstallDate", "abc");
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\" + name))
+                {
+                    key.SetValue("InstallDate", "abc");
+                }
+                cHashTable values = (cHashTable)new cRegistry().GetSubkey(name);
+                Assert.Equal("abc", values.Get("InstallDate"));
             }
-            cHashTable values = (cHashTable)new cRegistry().GetSubkey("CaldaRexTests");
-            Assert.Equal("abc", values.Get("InstallDate"));
-            Assert.Null(new cRegistry().GetSubkey("CaldaRexTestsMissing"));
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree("Software\\" + name, false);
+            }
+            Assert.Null(new cRegistry().GetSubkey(name));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace ObviMexTests
 {
+    [Collection("ObviMex")]
     public class Form1Tests
     {
         private static T Find<T>(Control parent, string name) where T : Control

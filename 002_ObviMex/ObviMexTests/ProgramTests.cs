@@ -14,6 +14,7 @@ using Xunit;
 
 namespace ObviMexTests
 {
+    [Collection("ObviMex")]
     public class ProgramTests
     {
         internal static void SetInstallDate(DateTime local)
