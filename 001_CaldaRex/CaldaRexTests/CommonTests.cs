@@ -97,12 +97,14 @@ namespace CaldaRexTests
         public void ExistNewVersionAgainstLocalServer()
         {
             string current = Common.Verze();
-            Assert.True(CheckVersion("CaldaRex", "99.0"));
-            Assert.False(CheckVersion("CaldaRex", current));
-            Assert.False(CheckVersion("Other", "99.0"));
+            Assert.True(CheckVersion("127.0.0.1", "CaldaRex", "99.0"));
+            Assert.False(CheckVersion("127.0.0.1", "CaldaRex", current));
+            Assert.False(CheckVersion("127.0.0.1", "Other", "99.0"));
+            // a host that the raw IPv4 ping can't be sent to still gets its file asked for
+            Assert.True(CheckVersion("::1", "CaldaRex", "99.0"));
         }
 
-        private static bool CheckVersion(string name, string version)
+        private static bool CheckVersion(string host, string name, string version)
         {
             using (HttpListener listener = new HttpListener())
             {
@@ -118,9 +120,18 @@ namespace CaldaRexTests
                     context.Response.Close();
                 });
                 server.Start();
-                bool result = cWwwVersion.ExistNewVersion("127.0.0.1", prefix + "DL/CaldaRex/info.xml", "CaldaRex");
-                server.Join(5000);
-                return result;
+                // started from another folder, as from a shortcut
+                string folder = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = Path.GetTempPath();
+                try
+                {
+                    return cWwwVersion.ExistNewVersion(host, prefix + "DL/CaldaRex/info.xml", "CaldaRex");
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = folder;
+                    server.Join(5000);
+                }
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using CaldaRex;
 using Xunit;
 
@@ -44,7 +45,17 @@ namespace CaldaRexTests
         }
 
         [Fact]
-        public void MEg201SendJoinsAReplyInTwoPieces()
+        public void MEg201SendJoinsAReplyInPiecesUpToItsBuffer()
+        {
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, SendToUnit(new byte[] { 1, 2, 3 }, new byte[] { 4, 5 }));
+            byte[] longReply = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            Assert.Equal(longReply.Take(256), SendToUnit(longReply));
+        }
+
+        /// <summary>
+        /// One Send to a unit on loopback that replies in the given pieces.
+        /// </summary>
+        private static byte[] SendToUnit(params byte[][] pieces)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -55,9 +66,11 @@ namespace CaldaRexTests
                     client.NoDelay = true;
                     byte[] request = new byte[16];
                     client.Receive(request);
-                    client.Send(new byte[] { 1, 2, 3 });
-                    Thread.Sleep(60);
-                    client.Send(new byte[] { 4, 5 });
+                    foreach (byte[] piece in pieces)
+                    {
+                        client.Send(piece);
+                        Thread.Sleep(60);
+                    }
                     Thread.Sleep(200);
                 }
             });
@@ -65,7 +78,9 @@ namespace CaldaRexTests
             try
             {
                 cMEg201 meg201 = new cMEg201(new cMEg201.cKanal(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
-                Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, meg201.Send(new byte[] { 0x20 }));
+                Task<byte[]> send = Task.Run(() => meg201.Send(new byte[] { 0x20 }));
+                Assert.True(send.Wait(5000));
+                return send.Result;
             }
             finally
             {
@@ -84,6 +99,8 @@ namespace CaldaRexTests
             cMEg201 meg201 = new cMEg201(new cMEg201.cKanal(IPAddress.Loopback, port));
             Assert.True(meg201.IsPing);
             Assert.Null(meg201.Send(new byte[] { 0x20 }));
+            // a ping that can't be sent (the raw IPv4 socket and an IPv6 unit) leaves Send to try the unit
+            Assert.True(new cMEg201(new cMEg201.cKanal(IPAddress.IPv6Loopback, port)).IsPing);
         }
     }
 }

@@ -254,7 +254,10 @@ namespace CaldaRex
             {
                 throw new Exception(string.Format("Soubor neexistuje:{0}", file));
             }
-            return new StreamReader(file).ReadToEnd();
+            using (StreamReader reader = new StreamReader(file))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         #region ošetření jediné instance programu
@@ -487,7 +490,8 @@ namespace CaldaRex
     public class cSerialPort : MEgA_Comm
     {
         //Vlastnosti
-        private static System.IO.Ports.SerialPort m_sp;
+        //port každé instance, aby obsluha příjmu signalizovala právě tu, která na odpověď čeká
+        private System.IO.Ports.SerialPort m_sp;
         /// <summary>
         /// zajištění čekací funkce na signál ze serial portu m_sp_DataReceived
         /// </summary>
@@ -573,6 +577,8 @@ namespace CaldaRex
             catch (Exception ex)
             {
                 Log.Write(Log.enmMessageType.Error, string.Format("m_sp_DataReceived() - {0}", ex.Message), Log.enmLevel.None);
+                //neúplný příjem není odpověď: Transact vrátí null
+                RxBuffer = null;
             }
             finally
             {
@@ -605,6 +611,8 @@ namespace CaldaRex
             if (null == m_sp)
                 return;
             m_sp.DiscardInBuffer();
+            //zruší signál odpovědi, která přišla až po timeoutu minulé transakce
+            TransFlag.Reset();
             //send data in buffer
             m_sp.Write(buff, 0, buff.Length);
         }

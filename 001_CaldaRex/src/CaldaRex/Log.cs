@@ -215,13 +215,15 @@ namespace CaldaRex
                 // OpenOrCreate with a seek to the end appends. The lock serialises writers in this
                 // process only.
                 FileStream flog = new FileStream(m_LogFile, FileMode.OpenOrCreate, FileAccess.Write);
-                StreamWriter fLog = new StreamWriter(flog);
-                fLog.BaseStream.Seek(0, SeekOrigin.End);
-                // The line holds a type letter ("<" for trace), the local time in the current
-                // culture's format, a tab, and then the message.
-                fLog.WriteLine(l + " " + System.DateTime.Now.ToString() + "\t" + message);
-                fLog.Flush();
-                fLog.Close();
+                // Closed also when writing or flushing throws, so the file stays free for the next line.
+                using (StreamWriter fLog = new StreamWriter(flog))
+                    {
+                    fLog.BaseStream.Seek(0, SeekOrigin.End);
+                    // The line holds a type letter ("<" for trace), the local time in the current
+                    // culture's format, a tab, and then the message.
+                    fLog.WriteLine(l + " " + System.DateTime.Now.ToString() + "\t" + message);
+                    fLog.Flush();
+                    }
                 // The debug window gets the message without the prefix or time.
                 DWin.Write(message, MT);
             }

@@ -78,14 +78,14 @@ namespace CaldaRex
                     DataOut = new byte[256];
                     int iN = 0;
                     // Each Receive writes behind the bytes already received, while iN adds up the
-                    // counts across iterations.
+                    // counts across iterations; a reply longer than the buffer is cut at 256 bytes.
                     do
                     {
                         iN += m_Socket.Receive(DataOut, iN, DataOut.Length - iN, SocketFlags.None);
                         // Gives the device time to deliver the rest of the reply before Available
                         // is checked.
                         Thread.Sleep(20);
-                    } while (m_Socket.Available > 0);
+                    } while (m_Socket.Available > 0 && iN < DataOut.Length);
 
                     // Cuts the buffer to the total byte count, for example 256 down to 12 when 12
                     // bytes arrived.
@@ -94,6 +94,8 @@ namespace CaldaRex
             }
             catch (SocketException exc)
             {
+                // A reply broken off midway is no reply.
+                DataOut = null;
                 // 10054 is the Winsock code for a connection reset by the peer; it is logged as a
                 // warning, everything else as an error.
                 if (exc.ErrorCode == 10054) //ConnectionReset
@@ -123,8 +125,8 @@ namespace CaldaRex
         #region Ping
 
         /// <summary>
-        /// Sets IsPing from one ICMP echo with a 1000 ms timeout; on a thrown error IsPing keeps
-        /// its previous value.
+        /// Sets IsPing from one ICMP echo with a 1000 ms timeout. A ping that can't be sent (no
+        /// rights for a raw socket, a socket error) sets IsPing, so that Send tries the device.
         /// </summary>
         public void Ping()
         {
@@ -138,9 +140,11 @@ namespace CaldaRex
                 // value means a reply came.
                 IsPing = !tUroven.Equals(TimeSpan.MaxValue);
             }
-            catch
+            catch (Exception exc)
             {
                 Console.WriteLine("Network error.");
+                Log.Write(Log.enmMessageType.Warning, string.Format("MEg201.Ping():{0}", exc.Message), Log.enmLevel.None);
+                IsPing = true;
             }
         }
         #endregion
@@ -224,8 +228,13 @@ namespace CaldaRex
                     // ICMP reply.
                     buffer = new byte[buffer.Length + 20];
 
-                    if (ClientSocket.ReceiveFrom(buffer, ref destination) <= 0)
-                        throw new SocketException();
+                    // Only type 0, the echo reply, ends the wait; other ICMP messages (destination
+                    // unreachable, the request itself on loopback) are skipped.
+                    do
+                    {
+                        if (ClientSocket.ReceiveFrom(buffer, ref destination) <= 0)
+                            throw new SocketException();
+                    } while (buffer[20] != 0);
                 }
                 catch (SocketException socketException)
                 {
@@ -252,14 +261,15 @@ namespace CaldaRex
             }
 
             /// <summary>
-            /// Runs on a thread pool thread and may race with the finally block that also closes
-            /// and clears ClientSocket.
+            /// Runs on a thread pool thread while the finally block may close and clear
+            /// ClientSocket, so it works on its own copy of the reference.
             /// </summary>
             protected void PingTimedOut(object state)
             {
                 HasTimedOut = true;
-                if (ClientSocket != null)
-                    ClientSocket.Close();
+                Socket socket = ClientSocket;
+                if (socket != null)
+                    socket.Close();
             }
 
             #region Properties

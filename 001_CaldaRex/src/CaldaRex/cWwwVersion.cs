@@ -80,8 +80,13 @@ namespace CaldaRex
                     // socket.
                     buffer = new byte[buffer.Length + 20];
 
-                    if (ClientSocket.ReceiveFrom(buffer, ref destination) <= 0)
-                        throw new SocketException();
+                    // Only type 0, the echo reply, ends the wait; other ICMP messages (destination
+                    // unreachable, the request itself on loopback) are skipped.
+                    do
+                    {
+                        if (ClientSocket.ReceiveFrom(buffer, ref destination) <= 0)
+                            throw new SocketException();
+                    } while (buffer[20] != 0);
                 }
                 catch (SocketException socketException)
                 {
@@ -105,11 +110,16 @@ namespace CaldaRex
                 return echoTime;
             }
 
+            /// <summary>
+            /// Runs on a thread pool thread while the finally block may close and clear
+            /// ClientSocket, so it works on its own copy of the reference.
+            /// </summary>
             protected void PingTimedOut(object state)
             {
                 HasTimedOut = true;
-                if (ClientSocket != null)
-                    ClientSocket.Close();
+                Socket socket = ClientSocket;
+                if (socket != null)
+                    socket.Close();
             }
 
             #region Properties
@@ -299,8 +309,9 @@ namespace CaldaRex
 
 
         /// <summary>
-        /// False when name resolution fails, the ping times out or throws; only the first resolved
-        /// address is tried.
+        /// False when name resolution fails or the ping times out; only the first resolved address
+        /// is tried. A ping that can't be sent (no rights for a raw socket, an IPv6 address) gives
+        /// true, so that the caller's own request finds out whether the host answers.
         /// </summary>
         public static bool PingSuccess(string hostAdress)
         {
@@ -325,7 +336,7 @@ namespace CaldaRex
             catch
             {
             }
-            return false;
+            return true;
         }
         #endregion
 
