@@ -12,7 +12,7 @@ namespace ObviMex
   class cPrintQueue
   {
     /// <summary>
-    /// Seconds to wait for any job to appear in the queue before giving up on a file.
+    /// Seconds to wait for the file's job to appear in the queue before giving up on it.
     /// </summary>
     private const int TMOQUEUE = 30;
 
@@ -48,7 +48,8 @@ namespace ObviMex
         }
         else
         {
-          printServer = new PrintServer(printerName);
+          // A local printer's name is no server path: its queue is on the local print server.
+          printServer = new PrintServer();
         }
 
         try
@@ -123,6 +124,7 @@ namespace ObviMex
               prc.Kill();
             }
             catch (Exception) { }
+            prc.Dispose();
 
             Log.Write(Log.enmMessageType.Trace, String.Format("{0} {1} {2} end", printer.PrinterThread.Thread.ManagedThreadId, printer.PrinterName, file.Name));
           }
@@ -155,10 +157,10 @@ namespace ObviMex
           while (true)
           {
             printer.PrintQueue.Refresh();
-            if (printer.PrintQueue.NumberOfJobs == 0)
+            if (printer.PrintQueue.NumberOfJobs == 0 || !printer.PrintQueue.GetPrintJobInfoCollection().Any(job => file.Name.Contains(this.JumpOverText(job.Name))))
             {
-              // An empty queue is polled without delay until TMOQUEUE seconds pass; the event is
-              // still set through finally.
+              // A queue without this file's job, empty or holding other jobs, is polled without
+              // delay until TMOQUEUE seconds pass; the event is still set through finally.
               if (DateTime.Now.Subtract(startTime).TotalSeconds > TMOQUEUE)
               {
                 Log.Write(Log.enmMessageType.Warning, String.Format("{0}/{1} {2} {3}", workingThreadId, responseThreadId, Program.LocString("tNoJobInQueue"), printer.PrintQueue.Name));

@@ -12,18 +12,18 @@ namespace ObviMex
 
     public void WorkIt(cPrintQueue data)
     {
+      // The loop runs under the lock too, so a second call neither swaps the list nor starts
+      // the same worker while this one is iterating.
       lock (this.zamek)
       {
         this.data = data;
-      }
-      // The loop reads this.data outside the lock, so a second call can swap the list while this
-      // one is still iterating.
-      foreach (cPrintQueue.cPrintQueuePrinter Printer in this.data.Printers)
-      {
-        // A started thread never ends, so each printer's worker is started at most once.
-        if (!Printer.PrinterThread.Thread.IsAlive)
+        foreach (cPrintQueue.cPrintQueuePrinter Printer in this.data.Printers)
         {
-          Printer.PrinterThread.Thread.Start(Printer);
+          // A started thread never ends, so each printer's worker is started at most once.
+          if (!Printer.PrinterThread.Thread.IsAlive)
+          {
+            Printer.PrinterThread.Thread.Start(Printer);
+          }
         }
       }
       return;

@@ -117,6 +117,7 @@ namespace System.Printing
 
     public class PrintServer
     {
+        public PrintServer() { }
         public PrintServer(string path) { }
         public PrintQueueCollection GetPrintQueues() { return new PrintQueueCollection(); }
     }
