@@ -48,6 +48,12 @@ namespace ObviMexTests
                 form.Show();
                 Assert.Equal(new[] { "A4|Office|fmtA4.pdf" }, ProgramTests.Rows(form));
                 Find<TabControl>(form, "tabControl1").SelectedIndex = 1;
+                // suffixes typed with spaces and a trailing comma
+                Find<TextBox>(form.pnlPrinters, "txtSuffixList").Text = "PDF, doc,";
+                form.ActiveControl = Find<TextBox>(form.pnlPrinters, "txtSuffixList");
+                form.ActiveControl = form.btnSave;
+                form.btnSave.PerformClick();
+                Assert.Equal(new[] { "A4|Office|fmtA4.pdf", "A4|Office|letter.doc" }, ProgramTests.Rows(form));
                 form.ActiveControl = Find<CheckBox>(form.pnlPrinters, "chkA4");
                 form.ActiveControl = form.btnRemove;
                 form.btnRemove.PerformClick();

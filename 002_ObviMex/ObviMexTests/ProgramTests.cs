@@ -139,6 +139,8 @@ namespace ObviMexTests
             Program.mSetting = new cSetting();
             Program.mSetting.WorkingDir = WorkingDir();
             Program.mSetting.Printers.Add(Printer("Office", true, new[] { enmFormat.A3, enmFormat.A4, enmFormat.A5 }, "pdf"));
+            // a file whose path holds another file's path
+            File.Copy(Path.Combine(Program.mSetting.WorkingDir, "fmtA4.pdf"), Path.Combine(Program.mSetting.WorkingDir, "sub", "fmtA4.pdf"));
 
             using (Form1 form = new Form1())
             {
@@ -148,6 +150,7 @@ namespace ObviMexTests
                 files[1].BoxStatus = enmBoxStatus.PrintReady;
                 files[1].PrintStatus = PrintJobStatus.Spooling | PrintJobStatus.Printing;
                 files[2].BoxStatus = enmBoxStatus.NoPrintQueue;
+                files[3].BoxStatus = enmBoxStatus.Done;
                 frmPrintingTask.FireUpdateTable();
 
                 Dictionary<string, ListViewItem> rows = form.mPrintingTask.myListView.Items.Cast<ListViewItem>().ToDictionary(i => i.SubItems[2].Text);
@@ -157,6 +160,7 @@ namespace ObviMexTests
                 Assert.Equal(Color.Blue, rows["fmtA4.pdf"].ForeColor);
                 Assert.Equal(Program.LocString("tNoPrintQueueFound"), rows["fmtA5.pdf"].SubItems[3].Text);
                 Assert.Equal(Color.Red, rows["fmtA5.pdf"].ForeColor);
+                Assert.Equal(Program.LocString("tDone"), rows[Path.Combine("sub", "fmtA4.pdf")].SubItems[3].Text);
             }
         }
     }

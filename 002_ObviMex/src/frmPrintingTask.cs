@@ -36,10 +36,8 @@ namespace ObviMex
             } else {
                 foreach (ListViewItem item in this.myListView.Items) {
                     foreach (cPrinter printer in Program.mSetting.Printers.Where(x => (x.Name == item.SubItems[1].Text))) {
-                        // A row is matched to files by a substring test on the relative path shown
-                        // in column 2, so one row can update several cFile entries of the same
-                        // printer.
-                        foreach (cFile file in printer.AvalaibleFiles.Where(x => (x.Name.Contains(item.SubItems[2].Text)))) {
+                        // A row is matched to its file by the relative path shown in column 2.
+                        foreach (cFile file in printer.AvalaibleFiles.Where(x => (Common.GetStringDiff(Program.mSetting.WorkingDir, x.Name) == item.SubItems[2].Text))) {
                             if ((file.BoxStatus == enmBoxStatus.PrintReady)) {
                                 item.ForeColor = System.Drawing.Color.Blue;
                             } else if ((file.BoxStatus == enmBoxStatus.Done)) {
@@ -429,6 +427,7 @@ namespace ObviMex
             PdfReader reader = new PdfReader(file);
             int n = reader.NumberOfPages;
             iTextSharp.text.Rectangle r = reader.GetPageSize(1);
+            reader.Close();
             // iTextSharp reports sizes in points, and 2.83464567 points make one millimetre (72 /
             // 25.4). Only page 1 is measured, so a mixed-size PDF is classified by its first page.
             float width = r.Width / 2.83464567f;
@@ -477,7 +476,7 @@ namespace ObviMex
                 {
                     foreach (cPrinter printer in Program.mSetting.Printers.Where(p => (p.Name == item.SubItems[1].Text)))
                     {
-                        IEnumerable<cFile> files = printer.AvalaibleFiles.Where(f => f.Name.Contains(item.SubItems[2].Text));
+                        IEnumerable<cFile> files = printer.AvalaibleFiles.Where(f => Common.GetStringDiff(Program.mSetting.WorkingDir, f.Name) == item.SubItems[2].Text);
                         foreach (cFile file in files)
                         {
                             file.BoxStatus = enmBoxStatus.PrintReady;

@@ -73,13 +73,13 @@ namespace ObviMex
             if (chkA4.Checked) Printer.Formats.Add(enmFormat.A4);
             if (chkA5.Checked) Printer.Formats.Add(enmFormat.A5);
 
-            // Split keeps empty and space-padded entries: "PDF, Doc" gives "pdf" and " doc", and
-            // empty text gives one empty string.
+            // Entries are trimmed and empty ones dropped: "PDF, Doc," gives "pdf" and "doc", and
+            // empty text gives no suffix.
             string[] suffixes = txtSuffixList.Text.ToLower().Split(',');
             Printer.Suffixes = new List<string>();
             foreach (string suffix in suffixes)
             {
-                Printer.Suffixes.Add(suffix);
+                if (suffix.Trim().Length > 0) Printer.Suffixes.Add(suffix.Trim());
             }
         }
 
