@@ -122,6 +122,8 @@ namespace ObviMexTests
                     "XY|Plotter|odd.pdf", "XY|Plotter|sub/landscape.pdf" };
                 Assert.Equal(expected, Rows(form));
 
+                // a repeated scan, of the folder typed with its trailing separator
+                Program.mSetting.WorkingDir = dir + Path.DirectorySeparatorChar;
                 form.mPrintingTask.GetFiles();
                 Assert.Equal(expected, Rows(form));
 

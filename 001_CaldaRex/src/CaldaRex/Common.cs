@@ -322,6 +322,8 @@ namespace CaldaRex
             }
 
             //od nyní a je delší a b je kratší, odebere kratší z dlouhého a nechá * za tím další přišedší
+            //kratší zakončený oddělovačem (složka zadaná i s "\") už další znak k přeskočení nemá
+            if (b.EndsWith("\\") || b.EndsWith("/")) b = b.Remove(b.Length - 1);
             int index = a.IndexOf(b);
             if (index == -1) return string.Empty;
             if (index + b.Length + 1 > a.Length) return string.Empty;
