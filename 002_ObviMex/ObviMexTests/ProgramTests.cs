@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Printing;
+using System.Threading;
 using System.Windows.Forms;
 using CaldaRex;
 using Microsoft.Win32;
@@ -132,6 +133,28 @@ namespace ObviMexTests
                 Assert.Equal(3, Rows(form).Count(r => r.Contains("|Plotter|")));
                 Assert.Equal(new[] { "A4|Office|letter.doc" }, Rows(form).Where(r => r.EndsWith(".doc")));
             }
+        }
+
+        [Fact]
+        public void PrintWorkerGoesOnPastAFileThatNoApplicationTakes()
+        {
+            StartTrial();
+            string dir = WorkingDir();
+            // as CreatePrintQueue hands the selected files on; no application here takes "printto"
+            cPrintQueue queue = new cPrintQueue();
+            cPrintQueue.cPrintQueuePrinter printer = new cPrintQueue.cPrintQueuePrinter();
+            printer.PrinterName = "Office";
+            foreach (string name in new[] { "fmtA4.pdf", "letter.doc" })
+                printer.Files.Enqueue(new cFile { Name = Path.Combine(dir, name), Format = enmFormat.A4, BoxStatus = enmBoxStatus.PrintReady });
+            queue.Printers.Add(printer);
+            new cPrintQueueWrapper().WorkIt(queue);
+
+            DateTime start = DateTime.Now;
+            while (printer.Files.Count > 0 && DateTime.Now.Subtract(start).TotalSeconds < 10)
+                Thread.Sleep(50);
+            Thread.Sleep(500);
+            Assert.Empty(printer.Files);
+            Assert.True(printer.PrinterThread.Thread.IsAlive);
         }
 
         [Fact]

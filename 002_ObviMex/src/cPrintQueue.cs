@@ -107,7 +107,18 @@ namespace ObviMex
             // name, quoted for names with spaces.
             prc.StartInfo.Verb = "printto";
             prc.StartInfo.Arguments = "\"" + printer.PrinterName + "\"";
-            prc.Start();
+            try
+            {
+              prc.Start();
+            }
+            catch (Exception ex)
+            {
+              // No application takes the file with this verb: the file is left and the worker goes
+              // on with the next one.
+              Log.Write(Log.enmMessageType.Error, String.Format("{0} {1} {2}", printer.PrinterName, file.Name, ex.Message));
+              prc.Dispose();
+              continue;
+            }
 
             // Reset comes before the watcher starts, so a watcher that ends first still leaves
             // its signal for WaitOne.
