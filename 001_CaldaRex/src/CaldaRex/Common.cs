@@ -44,7 +44,7 @@ namespace CaldaRex
         /// </summary>
         public static bool IsBitSet<T>(T data, byte bit, bool flag)
         {
-            double _bit = Math.Pow(2.0d, (double)bit);
+            double _bit = Math.Pow(2.0d, bit);
             if (flag) _bit = bit;
 
             if (data.GetType().Equals(typeof(byte)))
@@ -141,7 +141,7 @@ namespace CaldaRex
 
         public static float GetPerc(float val, float val100, int precision)
         {
-            return (float)(Math.Round((double)(( val / val100) * 100f), precision));
+            return (float)Math.Round((val / val100) * 100f, precision);
         }
 
         /// <summary>
@@ -396,8 +396,7 @@ namespace CaldaRex
                     return null;
                 }
                 Serializer serializer = new Serializer();
-                Serializer.ObjectToSerialize _ObjectToSerialize = new ObjectToSerialize();
-                _ObjectToSerialize = serializer.DeSerializeObject(file);
+                ObjectToSerialize _ObjectToSerialize = serializer.DeSerializeObject(file);
                 return _ObjectToSerialize.Object2Serialize;
             }
         }
@@ -415,7 +414,7 @@ namespace CaldaRex
                 }
 
                 Serializer serializer = new Serializer();
-                Serializer.ObjectToSerialize _ObjectToSerialize = new ObjectToSerialize();
+                ObjectToSerialize _ObjectToSerialize = new ObjectToSerialize();
                 _ObjectToSerialize.Object2Serialize = data;
                 serializer.SerializeObject(file, _ObjectToSerialize);
             }

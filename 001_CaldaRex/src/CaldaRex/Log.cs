@@ -72,7 +72,7 @@ namespace CaldaRex
                     {
                     try
                         {
-                        m_DbgWin.Write(msg, (level == 0) ? (int)0 : 1 << (level - 1));
+                        m_DbgWin.Write(msg, (level == 0) ? 0 : 1 << (level - 1));
                         }
                     catch (Exception)
                         {
@@ -155,12 +155,12 @@ namespace CaldaRex
             public bool Write(string Text, int Level)
                 {
                 if (!mIsOpen) return false;
-                return (VFDbgWrite(Text, (int)GetSysColor(COLOR_WINDOWTEXT), Level) != 0 ? true : false);
+                return VFDbgWrite(Text, (int)GetSysColor(COLOR_WINDOWTEXT), Level) != 0;
                 }
 
             public bool Show()
                 {
-                return (VFDbgShow() != 0 ? true : false);
+                return VFDbgShow() != 0;
                 }            
             }
 
@@ -200,7 +200,7 @@ namespace CaldaRex
             if (m_Level == enmLevel.None) return;
             // A message is kept only when its level ≤ m_Level. With Development (1), None and
             // Development pass and All (255) is dropped.
-            if ((int)m_Level < (int)level) return;
+            if (m_Level < level) return;
             DWin.MessageType MT = DWin.MessageType.info;
             lock (zamek)
             {
