@@ -96,9 +96,8 @@ namespace CaldaRex
             {
                 // A reply broken off midway is no reply.
                 DataOut = null;
-                // 10054 is the Winsock code for a connection reset by the peer; it is logged as a
-                // warning, everything else as an error.
-                if (exc.ErrorCode == 10054) //ConnectionReset
+                // A connection reset by the peer is logged as a warning, everything else as an error.
+                if (exc.ErrorCode == (int)SocketError.ConnectionReset)
                 {   //spadnul ethernet konvertor
                     Log.Write(Log.enmMessageType.Warning, string.Format("MEg201.Send():ConnectionReset"), Log.enmLevel.None);
                 }
