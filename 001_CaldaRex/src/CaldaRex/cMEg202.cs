@@ -175,21 +175,19 @@ namespace CaldaRex
         {
             try
             {
-                foreach (var k in m_Kanaly)
+                foreach (var kanal in m_Kanaly)
                 {
-                    var kanal = k;
-
                     // Init() is repeated per channel, but each delegate is created only once, so
                     // the callbacks stay the same objects for all channels.
                     Init();
 
                     if (kanal.TcpServer)
                     {
-                       int Result=  CreateServer(kanal);
+                       CreateServer(kanal);
                     }
                     else
                     {
-                        int Result = CreateClient(kanal);
+                        CreateClient(kanal);
                     }
                 }
 
@@ -198,10 +196,8 @@ namespace CaldaRex
                 {
                     var pripojeneKanaly = from p in m_Kanaly where p.IsConnected == true select p;
 
-                    foreach (var k in pripojeneKanaly)
+                    foreach (var kanal in pripojeneKanaly)
                     {
-                        var kanal = k;
-
                         if (!kanal.IsConfigFilled)
                         {
                             //zjistím adresu u tcp klienta
@@ -274,12 +270,12 @@ namespace CaldaRex
             }
 
             //nastavi se vlastni parametry
-            DllWrapper.SetParameter(Kanal.StationID, (int)DllWrapper.cparServerPort, Kanal.Port);
+            DllWrapper.SetParameter(Kanal.StationID, DllWrapper.cparServerPort, Kanal.Port);
             // The 104 timers are given in seconds: 60 for T1, 10 for T2 and 300 for the idle test
             // frame T3, as for the server.
-            DllWrapper.SetParameter(Kanal.StationID, (int)DllWrapper.cparTime1, 60);
-            DllWrapper.SetParameter(Kanal.StationID, (int)DllWrapper.cparTime2, 10);
-            DllWrapper.SetParameter(Kanal.StationID, (int)DllWrapper.cparTime3, 300);
+            DllWrapper.SetParameter(Kanal.StationID, DllWrapper.cparTime1, 60);
+            DllWrapper.SetParameter(Kanal.StationID, DllWrapper.cparTime2, 10);
+            DllWrapper.SetParameter(Kanal.StationID, DllWrapper.cparTime3, 300);
 
             DllWrapper.in_addr ServerIP = new DllWrapper.in_addr(Kanal.IPAdresa);
 
@@ -312,10 +308,10 @@ namespace CaldaRex
             }
 
             //nastavi se vlastni parametry
-            DllWrapper.SetParameter(Kanal.MasterID, (int)DllWrapper.cparServerPort, Kanal.Port);
-            DllWrapper.SetParameter(Kanal.MasterID, (int)DllWrapper.cparTime1, 60);
-            DllWrapper.SetParameter(Kanal.MasterID, (int)DllWrapper.cparTime2, 10);
-            DllWrapper.SetParameter(Kanal.MasterID, (int)DllWrapper.cparTime3, 300);
+            DllWrapper.SetParameter(Kanal.MasterID, DllWrapper.cparServerPort, Kanal.Port);
+            DllWrapper.SetParameter(Kanal.MasterID, DllWrapper.cparTime1, 60);
+            DllWrapper.SetParameter(Kanal.MasterID, DllWrapper.cparTime2, 10);
+            DllWrapper.SetParameter(Kanal.MasterID, DllWrapper.cparTime3, 300);
 
             DllWrapper.in_addr ServerIP = new DllWrapper.in_addr(Kanal.IPAdresa);
 
@@ -379,7 +375,7 @@ namespace CaldaRex
                                 // The last 3 reply bytes form a little-endian 24-bit value widened
                                 // with a zero high byte. For example, 0x10 0x20 0x01 gives
                                 // 0x012010 = 73744.
-                                byte[] buff = new byte[] { result[2], result[3], result[4], (byte)0x00 };
+                                byte[] buff = new byte[] { result[2], result[3], result[4], 0x00 };
                                 offset202 = BitConverter.ToInt32(buff, 0);
                                 break;
                             }
@@ -393,7 +389,7 @@ namespace CaldaRex
                             case enmTypPeriferie.IZP:
                                 var izpParam = new cIzpParam();
                                 izpParam.Com = res[position + 1];
-                                izpParam.VyrCislo = (UInt16)BitConverter.ToUInt16(res, position + 2);
+                                izpParam.VyrCislo = BitConverter.ToUInt16(res, position + 2);
                                 izpParam.GprsKanal = res[position + 4];
                                 izpParam.KlidovyStav = res[position + 5];
                                 izpParam.NulovaciVystup = res[position + 6];
@@ -409,7 +405,7 @@ namespace CaldaRex
                             case enmTypPeriferie.MEg61:
                                 var mEg61Param = new cMEg61Param();
                                 mEg61Param.Com = res[position + 1];
-                                mEg61Param.VyrCislo = (UInt16)BitConverter.ToUInt16(res, position + 2);
+                                mEg61Param.VyrCislo = BitConverter.ToUInt16(res, position + 2);
                                 mEg61Param.GprsKanal = res[position + 4];
                                 mEg61Param.KlidovyStav = res[position + 5];
                                 mEg61Param.StavoveBity = res[position + 6];
@@ -425,7 +421,7 @@ namespace CaldaRex
                             case enmTypPeriferie.MEg40:
                                 var mEg40Param = new cMEg40Param();
                                 mEg40Param.Com = res[position + 1];
-                                mEg40Param.VyrCislo = (UInt16)BitConverter.ToUInt16(res, position + 2);
+                                mEg40Param.VyrCislo = BitConverter.ToUInt16(res, position + 2);
                                 mEg40Param.GprsKanal = res[position + 4];
                                 mEg40Param.OdchylkaU = res[position + 5];
                                 mEg40Param.OdchylkaI = res[position + 6];
@@ -601,8 +597,7 @@ namespace CaldaRex
             // returns that answer.
             foreach (var k in pristroje)
             {
-                byte[] buffer = SendDevCommand(Prikaz, k, rawData, false);
-                return buffer;
+                return SendDevCommand(Prikaz, k, rawData, false);
             }
 
             return null;
@@ -727,7 +722,7 @@ namespace CaldaRex
                     string info = "";
                     switch (LenOrErr)
                     {
-                        case -12: info = "Timeout"; break;
+                        case DllWrapper.cedt_Timeout: info = "Timeout"; break;
                         case -1110: info = "Nespravna adresa 104"; break;
                         case -1113: info = "Zarizeni neodpovedelo do TMO 202-ce"; break;
                         default: info = string.Format("OnRecvData() error: {0}", LenOrErr); break;
@@ -866,7 +861,7 @@ namespace CaldaRex
             private const int cedt_BadFileNum = -9;                  // Bad file number
             private const int cedt_BadSectionNum = -10;               //Bad section number
             private const int cedt_RequestRejected = -11;             //
-            private const int cedt_Timeout = -12;              //
+            public const int cedt_Timeout = -12;              //
             private const int cedt_DataTooLong = -13;             // Length of data exceeded kChunkSize
             private const int cedt_EndDeviceNotAns = -14;				// 202
             private const int cedt_NegAck = -15;
@@ -913,8 +908,8 @@ namespace CaldaRex
             public static extern int SendDevCommand(
                 UInt32 StationID,				// Id stanice/Masteru
                 UInt32 MasterID,					// Id Mastera. Je-li 0, data jsou vyslana vsem pripojenym klientum
-                short CommonAdr,				// Adresa ASDU v About104 PDU
-                UInt32 InfObjAddr,				// Adresa objektu  v About104 PDU
+                short CommonAdr,				// Adresa ASDU v IEC 104 PDU
+                UInt32 InfObjAddr,				// Adresa objektu  v IEC 104 PDU
                 IntPtr Data,					// Ukazatel na data prikazu
                 int DataLen,				// Delka dat v Data
                 CallBackRecvData fceRecvData);
@@ -1016,9 +1011,9 @@ namespace CaldaRex
             public struct in_addr
             {
                 [FieldOffset(0)]
-                public Anonymous2 S_un_b;
+                public srcBytes S_un_b;
                 [FieldOffset(0)]
-                public Anonymous3 S_un_w;
+                public srcWords S_un_w;
                 [FieldOffset(0)]
                 public UInt32 S_addr;
 
@@ -1034,7 +1029,7 @@ namespace CaldaRex
                 {
                     // S_un_w is assigned only to satisfy the struct's definite-assignment rule.
                     // The following writes overlay the same 4 bytes and overwrite it.
-                    S_un_w = new Anonymous3();
+                    S_un_w = new srcWords();
                     // BitConverter uses the machine byte order, so on little-endian Windows S_addr
                     // keeps the bytes in network order in memory, and the byte writes below store
                     // the same values again.
@@ -1045,7 +1040,7 @@ namespace CaldaRex
                     S_un_b.s_b4 = address[3];
                 }
 
-                public struct Anonymous2
+                public struct srcBytes
                 {
                     public byte s_b1;
                     public byte s_b2;
@@ -1053,7 +1048,7 @@ namespace CaldaRex
                     public byte s_b4;
                 }
 
-                public struct Anonymous3
+                public struct srcWords
                 {
                     public UInt16 s_w1;
                     public UInt16 s_w2;
