@@ -61,10 +61,10 @@ namespace ObviMex
           foreach (PrintQueue printQueue in printQueues)
           {
             return printQueue;
-          };
+          }
         }
         catch (Exception)
-        { ;}
+        { }
         return null;
       }
     }

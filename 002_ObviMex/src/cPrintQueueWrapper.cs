@@ -26,7 +26,6 @@ namespace ObviMex
           }
         }
       }
-      return;
     }
   }
 }

@@ -425,7 +425,6 @@ namespace ObviMex
         {
             // Pagesize in mm
             PdfReader reader = new PdfReader(file);
-            int n = reader.NumberOfPages;
             iTextSharp.text.Rectangle r = reader.GetPageSize(1);
             reader.Close();
             // iTextSharp reports sizes in points, and 2.83464567 points make one millimetre (72 /
@@ -440,19 +439,16 @@ namespace ObviMex
             float[] height2search = { 210, 297, 420, 594, 841, 1189 };
             float tol = 3;
 
-            enmFormat fmt = enmFormat.XY;
-
             // Each side may be off by up to 3 mm. For example, a 595 x 842 pt page is about 209.9
             // x 297.0 mm, which matches index 1 and returns value 4.
-            for (int i = height2search.GetUpperBound(0); i >= 0; i += -1)
+            for (int i = height2search.GetUpperBound(0); i >= 0; i--)
             {
                 if (width >= (width2search[i] - tol) & width <= (width2search[i] + tol) & height >= (height2search[i] - tol) & height <= (height2search[i] + tol)) {
                     // Index i maps to enum value 5 - i, so index 5 gives 0 and index 0 gives 5.
-                    // The Math.Abs has no effect because i stays within 0..5.
-                    return (enmFormat)(Math.Abs(5 - i));
+                    return (enmFormat)(5 - i);
                 }
             }
-            return fmt;
+            return enmFormat.XY;
 
         }
 
