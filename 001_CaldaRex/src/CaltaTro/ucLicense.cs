@@ -154,7 +154,7 @@ namespace CaltaTro
             float infoLeft = 5.0f;
             float infoTop = 10f;
             float infoOffsetLeft = 0;
-            float infoOffsetTop = 00;
+            float infoOffsetTop = 0;
             float infoVStep = 15.0f;
             float infoHStep = 10f;
             e.Graphics.DrawString(string.Format("{0}: {1}", LocString("tAuthor"), "author@mail.example"), new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular),
